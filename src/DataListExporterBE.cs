@@ -508,14 +508,11 @@ namespace DataListExporter
 			// point below; Round(2.5,1) gives "2.5", and Round(2,2) gives "2.00".
 			str = System.Math.Round(number,decPlaces).ToString();
 			str = str.Replace(",",".");
-			// Padding happens only when no point is present; 1.5 with 2 places stays "1.5", not
-			// "1.50".
+			// Pads with zeros to decPlaces digits after the point; 1.5 with 2 places gives "1.50".
 			if(str.IndexOf(".") == -1 && decPlaces >0)
-			{
 				str += ".";
-				for(int i=0;i<decPlaces;i++)
-					str += "0";
-			}
+			for(int i=str.Length - str.IndexOf(".") - 1;i<decPlaces;i++)
+				str += "0";
 			return str;
 		}
 

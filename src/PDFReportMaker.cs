@@ -94,7 +94,7 @@ namespace DataListExporter {
       bkGroupFooterBrush = new PDFBrush(new PDFColor(config.groupFooter.backColor)); 
       fgGroupFooterBrush = new PDFBrush(new PDFColor(config.groupFooter.foreColor)); 
       bkPageFooterBrush = new PDFBrush(new PDFColor(config.pageFooter.backColor)); 
-      fgPageFooterBrush = new PDFBrush(new PDFColor(config.reportfooter.foreColor)); 
+      fgPageFooterBrush = new PDFBrush(new PDFColor(config.pageFooter.foreColor)); 
 
       gridLinePen = new PDFPen(new PDFColor(config.gridColor));
       pen = new PDFPen(new PDFColor(System.Drawing.Color.Black), 0.5f);
@@ -256,7 +256,7 @@ namespace DataListExporter {
         // is still added and saved.
         if(rowNumber==0){
           PrintPageHeader(ref pageR);
-          PrintDetailLegend(ref pageR, headerText);
+          PrintDetailLegend(ref pageR, headerText, columns);
         }
         // Calcular tamanho das linhas
         float calcHeight = CalculateDetailHeight(reportData[rowNumber], columns);
@@ -279,7 +279,7 @@ namespace DataListExporter {
           groupRow = 0;
             
           PrintPageHeader(ref pageR);
-          PrintDetailLegend(ref pageR, headerText);
+          PrintDetailLegend(ref pageR, headerText, columns);
         }
       
         printDetail(ref pageR, reportData[rowNumber],groupRow,columns, calcHeight);
@@ -393,7 +393,7 @@ namespace DataListExporter {
 
     private void PrintPageFooter(ref PDFPage page) {}
 
-    private void PrintDetailLegend(ref PDFPage page, string[] hText) {
+    private void PrintDetailLegend(ref PDFPage page, string[] hText, string[] columns) {
       FontType[] usedFonts = configurator.detailLegend.usedFonts;
 			FontType ft = usedFonts[0];
 
@@ -405,11 +405,11 @@ namespace DataListExporter {
 
 			DrawRectangle(ref page, gridLinePen, bkLegendBrush,currentYPosition, 0, reportWidth, height -1);
       
-      // Legend texts default to table column names by position. Header text entries replace them
+      // Legend texts default to the printed columns' names. Header text entries replace them
       // from the first column on.
       string[] s = new string[reportData.Table.Columns.Count];
-      for(int i=0;i<s.Length;i++)
-        s[i] = reportData.Table.Columns[i].ColumnName;
+      for(int i=0;i<ncols;i++)
+        s[i] = columns[i];
       
       if(hText.Length>0){
         for(int i=0;i<hText.Length;i++)
@@ -542,7 +542,7 @@ namespace DataListExporter {
 
     private void DrawRectangle(ref PDFPage page, PDFPen p, PDFBrush b, float top, float left, float width, float height){
       // Offsets by both margins, so callers pass positions relative to the print area.
-      page.Canvas.DrawRectangle(p,b,configurator.topMargin+top, configurator.leftMargin+left, width, height);
+      page.Canvas.DrawRectangle(p,b,configurator.leftMargin+left, configurator.topMargin+top, width, height);
 		}
 
     private void DrawRectangle(ref PDFPage page, PDFPen p, float top, float left, float width, float height){
