@@ -1,6 +1,5 @@
 // Stand-in for the commercial O2S.Components.PDF4NET library, which no registry serves: only the
 // members that DataListExporter calls, handing the real work on to PdfSharpCore.
-using System;
 using System.Collections;
 using System.Drawing.Imaging;
 using System.IO;
@@ -142,7 +141,7 @@ namespace O2S.Components.PDF4NET
 		public void DrawImage(PDFImage image, float x, float y, float width, float height)
 		{
 			MemoryStream stream = new MemoryStream();
-			image.Image.Save(stream, ImageFormat.Png);
+			image.Image.Save(stream, ImageFormat.Jpeg);
 			byte[] data = stream.ToArray();
 			if (ImageSource.ImageSourceImpl == null)
 				ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
