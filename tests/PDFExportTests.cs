@@ -24,12 +24,19 @@ public class PDFExportTests
 	public void ListingHoldsLegendCellsFooterAndPageNumber()
 	{
 		string file = Path.GetTempFileName();
-		new ListExporter().ExportPDF(XLSExportTests.Orders(3).DefaultView, file, new string[] { "Cliente", "Valor", "Vencimento" }, "Rodape");
+		DataTable table = XLSExportTests.Orders(3);
+		new ListExporter().ExportPDF(table.DefaultView, file, new string[] { "Cliente", "Valor", "Vencimento" }, "Rodape");
 		string[][] pages = Pages(file);
 
 		Assert.Single(pages);
-		foreach (string word in new string[] { "Cliente", "Valor", "Vencimento", "Client-A000", "Client-C002", "102.25", "2024-03-07", "Rodape", "1" })
+		foreach (string word in new string[] { "Cliente", "Valor", "Vencimento", "Rodape", "1" })
 			Assert.Contains(word, pages[0]);
+		foreach (DataRow row in table.Rows)
+		{
+			Assert.Contains(row["Client"].ToString(), pages[0]);
+			Assert.Contains(row["Amount"].ToString(), pages[0]);
+			Assert.Contains(((DateTime)row["Due"]).ToString("yyyy-MM-dd"), pages[0]);
+		}
 	}
 
 	[Fact]
