@@ -66,10 +66,11 @@ public class PDFExportTests
 		using (PdfDocument doc = PdfDocument.Open(file))
 		{
 			Page page = doc.GetPage(1);
+			string[] words = Words(page);
 			Assert.Equal(420.94, page.Width, 1);
 			Assert.Equal(595.28, page.Height, 1);
-			Assert.Contains("Anual", Words(page));
-			Assert.Contains("Lisboa", Words(page));
+			Assert.Contains("Anual", words);
+			Assert.Contains("Lisboa", words);
 			Assert.DoesNotContain("info", page.Text);
 		}
 	}

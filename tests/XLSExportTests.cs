@@ -45,8 +45,9 @@ public class XLSExportTests
 	{
 		string file = Path.GetTempFileName();
 		new ListExporter().ExportXLS(Orders(1).DefaultView, file, new string[] { "Vencimento" }, new string[] { "Due", "Client" });
-		IRow header = Read(file).GetRow(0);
-		IRow row = Read(file).GetRow(1);
+		ISheet sheet = Read(file);
+		IRow header = sheet.GetRow(0);
+		IRow row = sheet.GetRow(1);
 
 		Assert.Equal("Vencimento", header.GetCell(0).StringCellValue);
 		Assert.Equal("Client", header.GetCell(1).StringCellValue);
