@@ -573,7 +573,7 @@ namespace DataListExporter
 					for ( int p = 0; p < columnsCount; p++ ) 
 					{
 						Type tipoCol = data.Table.Columns[columns[p]].DataType;
-						if (tipoCol.Equals(typeof(DateTime)))
+						if (tipoCol.Equals(typeof(DateTime)) && !(data[i][columns[p]] is DBNull))
 							xlBook.Sheets[0][i + 1, p].Value = Convert.ToDateTime(data[i][columns[p]]).ToString("yyyy-MM-dd");
 						else
 							xlBook.Sheets[0][i + 1, p].Value = data[i][columns[p]];

@@ -29,7 +29,9 @@ public class XLSExportTests
 	public void ExportsEveryColumnWithNamesAndTypedValues()
 	{
 		string file = Path.GetTempFileName();
-		new ListExporter().ExportXLS(Orders(2).DefaultView, file);
+		DataTable table = Orders(2);
+		table.Rows[0]["Due"] = DBNull.Value;
+		new ListExporter().ExportXLS(table.DefaultView, file);
 		ISheet sheet = Read(file);
 
 		Assert.Equal(new string[] { "Client", "Amount", "Due" }, new string[] { sheet.GetRow(0).GetCell(0).StringCellValue, sheet.GetRow(0).GetCell(1).StringCellValue, sheet.GetRow(0).GetCell(2).StringCellValue });
@@ -37,6 +39,7 @@ public class XLSExportTests
 		Assert.Equal(CellType.Numeric, sheet.GetRow(2).GetCell(1).CellType);
 		Assert.Equal(101.25, sheet.GetRow(2).GetCell(1).NumericCellValue);
 		Assert.Equal("2024-03-06", sheet.GetRow(2).GetCell(2).StringCellValue);
+		Assert.Equal(CellType.Blank, sheet.GetRow(1).GetCell(2).CellType);
 		Assert.Null(sheet.GetRow(3));
 	}
 
