@@ -375,6 +375,7 @@ namespace DataListExporter
 			// limit is set.
 			if (text == null || text.Equals("") ) 
 			{
+				f.Dispose();
 				return new string[1];
 			}
 
@@ -435,6 +436,7 @@ namespace DataListExporter
 
 			if (text == null || text.Equals("") ) 
 			{
+				f.Dispose();
 				return new string[1];
 			}
 
