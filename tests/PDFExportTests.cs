@@ -5,6 +5,7 @@ using System.Linq;
 using DataListExporter;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Geometry;
 using Xunit;
 
 public class PDFExportTests
@@ -18,6 +19,12 @@ public class PDFExportTests
 	{
 		using (PdfDocument doc = PdfDocument.Open(file))
 			return doc.GetPages().Select(Words).ToArray();
+	}
+
+	static bool OnBackground(Page page, string text)
+	{
+		Word word = page.GetWords().First(w => w.Text == text);
+		return page.Paths.Any(p => p.IsFilled && p.Contains(word.BoundingBox, true));
 	}
 
 	[Fact]
@@ -37,6 +44,9 @@ public class PDFExportTests
 			Assert.Contains(row["Amount"].ToString(), pages[0]);
 			Assert.Contains(((DateTime)row["Due"]).ToString("yyyy-MM-dd"), pages[0]);
 		}
+		using (PdfDocument doc = PdfDocument.Open(file))
+			foreach (string word in new string[] { "Cliente", "Client-A000", "Client-C002" })
+				Assert.True(OnBackground(doc.GetPage(1), word), word);
 	}
 
 	[Fact]
