@@ -134,45 +134,45 @@ namespace DataListExporter
 		{
 			// A4 portrait in points: 21 cm gives 595.28 and 29.7 cm gives 841.89. The other sizes
 			// are built from these two.
-			float d = 595.2756f;        // 1Cm = 0.393701 inch = 0.393701*72 points
-			float d1 = 841.8898f;       // 1Cm = 0.393701 inch = 0.393701*72 points
-			float pageWidth = d;
-			float pageHeight = d1;
+			float a4Width = 595.2756f;        // 1Cm = 0.393701 inch = 0.393701*72 points
+			float a4Height = 841.8898f;       // 1Cm = 0.393701 inch = 0.393701*72 points
+			float pageWidth = a4Width;
+			float pageHeight = a4Height;
 			
 			// An unlisted value keeps the A4 defaults set above.
 			switch(pageSize)
 			{
 				case Common.PageSize.A0:
-					pageWidth = 4 * d;
-					pageHeight = 4 * d1;
+					pageWidth = 4 * a4Width;
+					pageHeight = 4 * a4Height;
 					break;
 				
 				case Common.PageSize.A1:
 					// A1 is 2 x 841.89 = 1683.78 wide and 4 x 595.28 = 2381.10 high, the same as 2
 					// x 841.89 plus rounding.
-					pageWidth = 2 * d1;
-					pageHeight = 4 * d;
+					pageWidth = 2 * a4Height;
+					pageHeight = 4 * a4Width;
 					break;
 				
 				case Common.PageSize.A2:
-					pageWidth = 2 * d;
-					pageHeight = 2 * d1;
+					pageWidth = 2 * a4Width;
+					pageHeight = 2 * a4Height;
 					break;
 				
 				case Common.PageSize.A3:
-					pageWidth = d1;
-					pageHeight = 2 * d;
+					pageWidth = a4Height;
+					pageHeight = 2 * a4Width;
 					break;
 
 				case Common.PageSize.A4:
-					pageWidth = d;
-					pageHeight = d1;
+					pageWidth = a4Width;
+					pageHeight = a4Height;
 					break;
 
 				case Common.PageSize.A5:
 					// A5 is 420.94 x 595.28, half of A4's height by its width.
-					pageWidth = d1 / 2;
-					pageHeight = d;
+					pageWidth = a4Height / 2;
+					pageHeight = a4Width;
 					break;
 			}
 			
