@@ -122,7 +122,7 @@ namespace DataListExporter {
 
             FontStyle fs = (ft.isBold ? FontStyle.Bold : 0) | (ft.isItalic ? FontStyle.Italic : 0) | (ft.isUnderlined ? FontStyle.Underline : 0);
             System.Drawing.Font fx = new Font(ft.fontFamily, ft.fontSize, fs);
-            ftt = new TrueTypeFont((fx), true, false);
+            ftt = new TrueTypeFont(fx, true, false);
           
             usedttfFonts.Add(nft, ftt);
           }
@@ -397,12 +397,8 @@ namespace DataListExporter {
       FontType[] usedFonts = configurator.detailLegend.usedFonts;
 			FontType ft = usedFonts[0];
 
-			float xPosition = currentYPosition;
 			float height = configurator.detailLegend.GetHeight();
 		    
-			float lineHeight = columnWidth[0]/2;
-			float lineMiddle = currentYPosition + height/2 ;
-
 			DrawRectangle(ref page, gridLinePen, bkLegendBrush,currentYPosition, 0, reportWidth, height -1);
       
       // Legend texts default to the printed columns' names. Header text entries replace them
@@ -611,7 +607,7 @@ namespace DataListExporter {
     private TrueTypeFont CreateTrueTypeFont(FontType ft) {
       FontStyle fs = (ft.isBold ? FontStyle.Bold : 0) | (ft.isItalic ? FontStyle.Italic : 0) | (ft.isUnderlined ? FontStyle.Underline : 0);
       Font f = new Font(ft.fontFamily, ft.fontSize, fs);
-      TrueTypeFont ftt = new TrueTypeFont((f), false, false);
+      TrueTypeFont ftt = new TrueTypeFont(f, false, false);
 
       f.Dispose();
       f = null;
