@@ -284,7 +284,7 @@ namespace O2S.Components.PDF4NET.Graphics.Fonts
 		/// <remarks>PdfSharpCore always embeds the font, as a subset.</remarks>
 		public TrueTypeFont(System.Drawing.Font font, bool embed, bool subset)
 		{
-			Font = new XFont(font.FontFamily.Name, font.Size, (XFontStyle)(int)font.Style, new XPdfFontOptions(PdfFontEncoding.Unicode));
+			Font = new XFont(font.FontFamily.Name, font.Size, (XFontStyle)font.Style, new XPdfFontOptions(PdfFontEncoding.Unicode));
 		}
 
 		public TrueTypeFont(TrueTypeFont face, float size)
