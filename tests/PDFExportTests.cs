@@ -33,20 +33,23 @@ public class PDFExportTests
 		string file = Path.GetTempFileName();
 		DataTable table = XLSExportTests.Orders(3);
 		new ListExporter().ExportPDF(table.DefaultView, file, new string[] { "Cliente", "Valor", "Vencimento" }, "Rodape");
-		string[][] pages = Pages(file);
 
-		Assert.Single(pages);
-		foreach (string word in new string[] { "Cliente", "Valor", "Vencimento", "Rodape", "1" })
-			Assert.Contains(word, pages[0]);
-		foreach (DataRow row in table.Rows)
-		{
-			Assert.Contains(row["Client"].ToString(), pages[0]);
-			Assert.Contains(row["Amount"].ToString(), pages[0]);
-			Assert.Contains(((DateTime)row["Due"]).ToString("yyyy-MM-dd"), pages[0]);
-		}
 		using (PdfDocument doc = PdfDocument.Open(file))
+		{
+			Page page = doc.GetPage(1);
+			string[] words = Words(page);
+			Assert.Equal(1, doc.NumberOfPages);
+			foreach (string word in new string[] { "Cliente", "Valor", "Vencimento", "Rodape", "1" })
+				Assert.Contains(word, words);
+			foreach (DataRow row in table.Rows)
+			{
+				Assert.Contains(row["Client"].ToString(), words);
+				Assert.Contains(row["Amount"].ToString(), words);
+				Assert.Contains(((DateTime)row["Due"]).ToString("yyyy-MM-dd"), words);
+			}
 			foreach (string word in new string[] { "Cliente", "Client-A000", "Client-C002" })
-				Assert.True(OnBackground(doc.GetPage(1), word), word);
+				Assert.True(OnBackground(page, word), word);
+		}
 	}
 
 	[Fact]
